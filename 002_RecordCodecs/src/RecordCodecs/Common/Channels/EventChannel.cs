@@ -1,0 +1,13 @@
+namespace Melvitia.RecordCodecs
+{
+    public class EventChannel : Channel
+    {
+        public override DataTypeEnum DataType
+        {
+            get
+            {
+                return DataTypeEnum.Event;
+            }
+        }
+    }
+}

@@ -1,0 +1,9 @@
+using System;
+
+namespace Melvitia.RecordCodecs
+{
+    public interface IDeviceInfoWithDeviceTime
+    {
+        DateTime DeviceTime { get; set; }
+    }
+}
