@@ -186,7 +186,7 @@ namespace Melvitia.RecordCodecs.Multilogger
         {
             Device dev = new Device();
 
-            dev.Type = Types.DevType.MULTILOGGER; // One of {DEV_T_MSX, DEV_T_MULTILOGGER, DEV_T_MX, ...}
+            dev.Type = Types.DevType.MultiLogger; // One of {DEV_T_MSX, DEV_T_MULTILOGGER, DEV_T_MX, ...}
 
             dev.KindActual = config.DevKind;      // Device application (dev.application), see DEVS_APPL_XXX.
             dev.KindUnique = config.Kind;         // Unique device kind (field cfg.kind in configuration).
@@ -213,7 +213,7 @@ namespace Melvitia.RecordCodecs.Multilogger
             lastAddedAlarmChannel = new EventChannel();
             lastAddedAlarmChannel.Id = GetLastChannelId() + 1;
             lastAddedAlarmChannel.DeviceId = GetLastDeviceId();
-            lastAddedAlarmChannel.DeviceType = Types.DevType.MULTILOGGER;
+            lastAddedAlarmChannel.DeviceType = Types.DevType.MultiLogger;
 
             lastAddedAlarmChannel.PhysicalNumber = ALARM_CHANNEL_PHYSICAL_NUMBER; // Channel number on the device (0, 1, 2, ..). ALFA HARDCODED!
             lastAddedAlarmChannel.InputNumber = -1;               // Configured input number, -1 if unknown
@@ -293,7 +293,7 @@ namespace Melvitia.RecordCodecs.Multilogger
 
                     binaryChannel.Id = GetLastChannelId() + 1;
                     binaryChannel.DeviceId = GetLastDeviceId();
-                    binaryChannel.DeviceType = Types.DevType.MULTILOGGER;
+                    binaryChannel.DeviceType = Types.DevType.MultiLogger;
                     RecordData.Channels.Add(binaryChannel);
 
                     ushort b = (ushort)(1 << (configChannel.Number - 1));
@@ -318,7 +318,7 @@ namespace Melvitia.RecordCodecs.Multilogger
                         AnalogChannel analogChannel = CreateAnalogChannel(analogAverage, lastConfig, configChannel);
                         analogChannel.Id = GetLastChannelId() + 1;
                         analogChannel.DeviceId = GetLastDeviceId();
-                        analogChannel.DeviceType = Types.DevType.MULTILOGGER;
+                        analogChannel.DeviceType = Types.DevType.MultiLogger;
                         RecordData.Channels.Add(analogChannel);
 
                         ushort b = (ushort)(1 << (configChannel.Number - 1));
@@ -389,7 +389,7 @@ namespace Melvitia.RecordCodecs.Multilogger
             ushort status = (ushort)(rawData[rawDataIndex + POS_HEAD_STATUS_WORD] + 256 * rawData[rawDataIndex + POS_HEAD_STATUS_WORD + 1]);
             bool recTerminated = (rawData[rawDataIndex + POS_HEAD_INTERVAL] & 1) == 0;
             intervalSeconds = lastConfig.RecordInterval.ToSeconds();
-            analogAverage = lastConfig.RecordType == RecordTypeEnum.RTMANUAL && lastConfig.RecordMode == RecordModeEnum.AVER;
+            analogAverage = lastConfig.RecordType == RecordTypeEnum.RTMANUAL && lastConfig.RecordMode == RecordModeEnum.RecordModeAverage;
             fixedRecord = lastConfig.RecordType == RecordTypeEnum.RTMANUAL;
 
             if (newConfigNumber)
