@@ -719,7 +719,7 @@ namespace Melvitia.RecordCodecs.ULogger
             {
 
                 var sample = new ModemSampleULogger();
-                sample.ChannelId = lastAddedAlarmChannel.Id;
+                sample.ChannelId = lastAddedModemChannel.Id;
                 sample.Interrupt = false;
                 sample.DateTime = dateTime;
                 OndraProtoAStateHelper.ULogger.FillAlarmSampleFromAState(statusWord, sample);
@@ -799,7 +799,7 @@ namespace Melvitia.RecordCodecs.ULogger
 
                         if (add && FixDateTimeForNewSample(configChannel.Number, ref dateTime))
                         {
-                            var sample = new BinarySample();
+                            var sample = new BinarySample(true, false);
                             sample.ChannelId = channel.Id;
                             sample.Interrupt = interrupt;
                             sample.DateTime = dateTime;
@@ -816,22 +816,22 @@ namespace Melvitia.RecordCodecs.ULogger
 
         private void AdjustTemperature(ref AnalogSample temperature)
         {
-            if (lastConfig.TemperatureUnitDefault != TemperatureUnitEnum.C)
+            if (lastConfig.TemperatureUnitDefault != TemperatureUnitEnum.Celsius)
             {
-                var defaultUnit = TemperatureUnitEnum.C;
+                var defaultUnit = TemperatureUnitEnum.Celsius;
                 var configUnit = lastConfig.TemperatureUnitDefault;
 
                 AnalogSample setValue;
 
                 if (temperature is AnalogAverageSample)
                 {
-                    setValue = new AnalogAverageSample();
+                    setValue = new AnalogAverageSample(true, false);
                     ((AnalogAverageSample)setValue).ValueMin = ((AnalogAverageSample)temperature).ValueMin.State == FloatStateEnum.FloatValue ? new FloatAndStateCommon(UnitConverter.ConvertValue(((AnalogAverageSample)temperature).ValueMin.Value, configUnit, defaultUnit)) : COMP_VALUE_ERROR;
                     ((AnalogAverageSample)setValue).ValueMax = ((AnalogAverageSample)temperature).ValueMax.State == FloatStateEnum.FloatValue ? new FloatAndStateCommon(UnitConverter.ConvertValue(((AnalogAverageSample)temperature).ValueMax.Value, configUnit, defaultUnit)) : COMP_VALUE_ERROR;
                 }
                 else
                 {
-                    setValue = new AnalogSample();
+                    setValue = new AnalogSample(true, false);
                 }
 
                 setValue.Value = temperature.Value.State == FloatStateEnum.FloatValue ? new FloatAndStateCommon(UnitConverter.ConvertValue(temperature.Value.Value, configUnit, defaultUnit)) : COMP_VALUE_ERROR;
@@ -870,7 +870,7 @@ namespace Melvitia.RecordCodecs.ULogger
 
             if (pressure != null)
             {
-                var defaultUnit = PressureUnitEnum.Pa;  //V ODFS jsou hodnoty tlaku v Pa - taky se přepočítávají v MSX na preferovaný --> hodnoty v archivu - i odfs vždy v Pa
+                var defaultUnit = PressureUnitEnum.hPa;  //V ODFS jsou hodnoty tlaku v Pa - taky se přepočítávají v MSX na preferovaný --> hodnoty v archivu - i odfs vždy v Pa
                 var configUnit = ConfUtils.GetPressUnitEnumFromConfPressType(lastConfig.PressureUnit);
 
                 if (setValue is AnalogAverageSample)
@@ -912,7 +912,7 @@ namespace Melvitia.RecordCodecs.ULogger
                 var averageTemperature = (AnalogAverageSample)temperature;
                 var averageRelHumidity = (AnalogAverageSample)relHumidity;
                 var averagePressure = (AnalogAverageSample)pressure;
-                var averageSample = new AnalogAverageSample();
+                var averageSample = new AnalogAverageSample(true, false);
 
                 averageSample.ValueMin =
                     averageTemperature.ValueMin.State == FloatStateEnum.FloatValue && averageRelHumidity.ValueMin.State == FloatStateEnum.FloatValue
@@ -927,7 +927,7 @@ namespace Melvitia.RecordCodecs.ULogger
             }
             else
             {
-                sample = new AnalogSample();
+                sample = new AnalogSample(true, false);
             }
 
             sample.Value =
@@ -1017,11 +1017,11 @@ namespace Melvitia.RecordCodecs.ULogger
                             AnalogSample sample;
                             if (analogAverage)
                             {
-                                sample = new AnalogAverageSample();
+                                sample = new AnalogAverageSample(true, false);
                             }
                             else
                             {
-                                sample = new AnalogSample();
+                                sample = new AnalogSample(true, false);
                             }
 
                             sample.ChannelId = RecordData.Channels[channelIndex].Id;

@@ -1,0 +1,11 @@
+namespace Melvitia.Configuration.Types
+{
+    /// <summary>
+    /// Temperature unit.
+    /// </summary>
+    public enum TemperatureUnitEnum
+    {
+        Celsius,
+        Fahrenheit,
+    }
+}
