@@ -53,8 +53,8 @@ namespace Melvitia.RecordCodecs.RSLogger
             this.decodeDeviceInfoRequested = decodeDeviceInfoRequested;
         }
 
-        private bool recordTempUnit = GetRecordTempUnit(TemperatureUnitEnum.TU_CELSIUS);
-        private List<int> recordCompQuans = new List<int>() {GetRecordCompQuan(ComputedQuantitiesEnum.CQ_DEWPOINT)};
+        private bool recordTempUnit = GetRecordTempUnit(TemperatureUnitEnum.Celsius);
+        private List<int> recordCompQuans = new List<int>() {GetRecordCompQuan(ComputedQuantitiesEnum.DewPointComputedQuantityType)};
         public Melvitia.Configuration.Types.TempUnitAndCompQuantitySettings TempUnitAndCompQuantitySettings
         {
             set
@@ -125,22 +125,22 @@ namespace Melvitia.RecordCodecs.RSLogger
 
         private static bool GetRecordTempUnit(TemperatureUnitEnum temperatureUnit)
         {
-            return (temperatureUnit == TemperatureUnitEnum.TU_FAHRENHEIT);
+            return (temperatureUnit == TemperatureUnitEnum.Fahrenheit);
         }
 
         private static int GetRecordCompQuan(ComputedQuantitiesEnum computedQuantity)
         {
             switch (computedQuantity)
             {
-                case ComputedQuantitiesEnum.CQ_WCHILL:
+                case ComputedQuantitiesEnum.WindChillComputedQuantityType:
                     return 4;
-                case ComputedQuantitiesEnum.CQ_HEATIN:
+                case ComputedQuantitiesEnum.HeatIndexComputedQuantityType:
                     return 3;
-                case ComputedQuantitiesEnum.CQ_ABSOLUTE:
+                case ComputedQuantitiesEnum.AbsHumidityComputedQuantityType:
                     return 2;
-                case ComputedQuantitiesEnum.CQ_MIXRATIO:
+                case ComputedQuantitiesEnum.MixRatioComputedQuantityType:
                     return 1;
-                case ComputedQuantitiesEnum.CQ_DEWPOINT:
+                case ComputedQuantitiesEnum.DewPointComputedQuantityType:
                     return 0;
                 default:
                     return -1;
@@ -155,7 +155,7 @@ namespace Melvitia.RecordCodecs.RSLogger
 
         private static bool IsDewPointChannel(RSLoggerLibrary library, LibChannelConfiguration lChanConf)
             => IsComputedHumidityChannel(library, lChanConf) &&
-                library.RecordCompQuan == GetRecordCompQuan(ComputedQuantitiesEnum.CQ_DEWPOINT);
+                library.RecordCompQuan == GetRecordCompQuan(ComputedQuantitiesEnum.DewPointComputedQuantityType);
 
         private int GetLastChannelId()
         {
@@ -169,7 +169,7 @@ namespace Melvitia.RecordCodecs.RSLogger
         {
             LibConfiguration lConf = library.Configuration;
             Melvitia.Types.DeviceTypes models = new DeviceTypes();
-            Device device = new Melvitia.Types.Device()
+            Device device = new Device()
             {
                 Id = 1,
                 Type = DevType.Logger,
@@ -270,8 +270,8 @@ namespace Melvitia.RecordCodecs.RSLogger
                 isValid = false;
             }
             sample.Value = isValid
-                ? new FloatAndStateCommon(value, ConvertUtils.FloatStateEnum.FSE_OK)
-                : new FloatAndStateCommon(1.0f, ConvertUtils.FloatStateEnum.FSE_Error);
+                ? new FloatAndStateCommon(value, Utils.ConvertUtils.FloatStateEnum.FloatValue)
+                : new FloatAndStateCommon(1.0f, Utils.ConvertUtils.FloatStateEnum.SensorFailed);
             if (lChanConf.ChanNumber == 1)
                 lChanConf.ChanNumber = 1;
             if (lChanConf.ChanNumber == 2)
@@ -300,13 +300,13 @@ namespace Melvitia.RecordCodecs.RSLogger
                         if (recordTempUnit && diffChan)
                         {
                             lowAlarmValue = UnitConverter.ConvertValue(
-                                lowAlarmValue, TemperatureUnitEnum.TU_FAHRENHEIT, TemperatureUnitEnum.TU_CELSIUS);
+                                lowAlarmValue, TemperatureUnitEnum.Fahrenheit, TemperatureUnitEnum.Celsius);
                             lowAlarmValue = UnitConverter.ConvertValue(
-                                lowAlarmValue, TemperatureUnitEnum.TU_CELSIUS, TemperatureUnitEnum.TU_FAHRENHEIT, true);
+                                lowAlarmValue, TemperatureUnitEnum.Celsius, TemperatureUnitEnum.Fahrenheit, true);
                             highAlarmValue = UnitConverter.ConvertValue(
-                                highAlarmValue, TemperatureUnitEnum.TU_FAHRENHEIT, TemperatureUnitEnum.TU_CELSIUS);
+                                highAlarmValue, TemperatureUnitEnum.Fahrenheit, TemperatureUnitEnum.Celsius);
                             highAlarmValue = UnitConverter.ConvertValue(
-                                highAlarmValue, TemperatureUnitEnum.TU_CELSIUS, TemperatureUnitEnum.TU_FAHRENHEIT, true);
+                                highAlarmValue, TemperatureUnitEnum.Celsius, TemperatureUnitEnum.Fahrenheit, true);
                         }
                         alarmState1 = (value <= lowAlarmValue);
                         alarmState2 = (value >= highAlarmValue);
@@ -483,7 +483,7 @@ namespace Melvitia.RecordCodecs.RSLogger
 
                 library.RecordTempUnit = this.recordTempUnit;
                 library.RecordCompQuan = recordCompQuans.Count > 0 ? recordCompQuans[0]
-                    : GetRecordCompQuan(ComputedQuantitiesEnum.CQ_DEWPOINT);
+                    : GetRecordCompQuan(ComputedQuantitiesEnum.DewPointComputedQuantityType);
                 DateTime decodeTime = DateTime.Now;
 
                 #region Abrir e Descodificar
