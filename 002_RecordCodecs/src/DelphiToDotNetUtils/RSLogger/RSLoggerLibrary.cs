@@ -36,7 +36,7 @@ namespace Melvitia.DelphiToDotNetUtils.RSLogger
         /// <summary>
         /// The value of a channel that has no valid value.
         /// </summary>
-        public const double INVALID_VALUE = -99999999;
+        public const double INVALID_VALUE = LibBytes.INVALID_VALUE;
 
         /// <summary>
         /// Pressure the computed quantities use, Pa.
@@ -157,15 +157,6 @@ namespace Melvitia.DelphiToDotNetUtils.RSLogger
             BinarInterrupts.Clear();
         }
 
-        /// <summary>
-        /// The characters of the short string at <paramref name="index"/> with room for <paramref name="room"/>.
-        /// </summary>
-        private static byte[] ShortString(byte[] config, int index, int room, out int length)
-        {
-            length = Math.Min((int)config[index], room);
-            return config.AsSpan(index + 1, room).ToArray();
-        }
-
         private void ReadConfiguration(byte[] config)
         {
             int len;
@@ -174,7 +165,7 @@ namespace Melvitia.DelphiToDotNetUtils.RSLogger
                 DeviceType = BitConverter.ToUInt16(config, 0),
                 SerialNumber = BitConverter.ToInt32(config, 2),
             };
-            Configuration.Description = ShortString(config, 7, 24, out len);
+            Configuration.Description = LibBytes.ShortString(config, 7, 24, out len);
             Configuration.DescriptionLen = len;
             for (int i = 0; i < CHANNELS_COUNT; i++)
             {
@@ -189,13 +180,13 @@ namespace Melvitia.DelphiToDotNetUtils.RSLogger
                     ChanAlarmL = BitConverter.ToSingle(config, o + 4),
                     ChanAlarmH = BitConverter.ToSingle(config, o + 8)
                 };
-                channel.ChanUnit = ShortString(config, o + 12, 11, out len);
+                channel.ChanUnit = LibBytes.ShortString(config, o + 12, 11, out len);
                 channel.ChanUnitLen = len;
-                channel.ChanDescription = ShortString(config, o + 24, 31, out len);
+                channel.ChanDescription = LibBytes.ShortString(config, o + 24, 31, out len);
                 channel.ChanDescriptionLen = len;
-                channel.ChanBinOnDescription = ShortString(config, o + 56, 11, out len);
+                channel.ChanBinOnDescription = LibBytes.ShortString(config, o + 56, 11, out len);
                 channel.ChanBinOnDescriptionLen = len;
-                channel.ChanBinOffDescription = ShortString(config, o + 68, 11, out len);
+                channel.ChanBinOffDescription = LibBytes.ShortString(config, o + 68, 11, out len);
                 channel.ChanBinOffDescriptionLen = len;
                 RecordChannelsConfiguration.Add(channel);
             }
@@ -257,11 +248,6 @@ namespace Melvitia.DelphiToDotNetUtils.RSLogger
             }
         }
 
-        private static double Time(byte[] data, int index)
-        {
-            return DateTimeConverts.BytesToDateTime(data, index).ToOADate();
-        }
-
         private void ReadEntry(byte[] data, int index)
         {
             switch (data[index])
@@ -273,13 +259,13 @@ namespace Melvitia.DelphiToDotNetUtils.RSLogger
                     bool[] states = new bool[CHANNELS_COUNT];
                     for (int i = 0; i < CHANNELS_COUNT; i++)
                         states[i] = (data[index + 6] & (1 << i)) != 0;
-                    BinarSamples.Add(new LibBinarSample { Interrupt = data[index + 1], Time = Time(data, index + 2), ChannelsValue = states });
+                    BinarSamples.Add(new LibBinarSample { Interrupt = data[index + 1], Time = LibBytes.Time(data, index + 2), ChannelsValue = states });
                     break;
                 case TAG_ANALOG_INTERRUPT:
-                    AnalogInterrupts.Add(new LibAnalogInterrupt { Cause = data[index + 1], BeginTime = Time(data, index + 2), EndTime = Time(data, index + 6) });
+                    AnalogInterrupts.Add(new LibAnalogInterrupt { Cause = data[index + 1], BeginTime = LibBytes.Time(data, index + 2), EndTime = LibBytes.Time(data, index + 6) });
                     break;
                 case TAG_BINARY_INTERRUPT:
-                    BinarInterrupts.Add(new LibBinarInterrupt { BeginTime = Time(data, index + 2), EndTime = Time(data, index + 6) });
+                    BinarInterrupts.Add(new LibBinarInterrupt { BeginTime = LibBytes.Time(data, index + 2), EndTime = LibBytes.Time(data, index + 6) });
                     break;
             }
         }
@@ -295,10 +281,11 @@ namespace Melvitia.DelphiToDotNetUtils.RSLogger
             FloatAndStateCommon temperature = null, humidity = null, windSpeed = null;
             foreach (LibChannelConfiguration channel in MeasuredAnalogChannels())
             {
-                FloatAndStateCommon value = new FloatAndStateCommon(data, o);
+                float? read = LibBytes.Value(data, o);
                 o += 4;
-                if (value.State != FloatStateEnum.FloatValue)
+                if (!read.HasValue)
                     continue;
+                FloatAndStateCommon value = new FloatAndStateCommon(read.Value);
                 int type = channel.ChanType & 15;
                 if (type == TYPE_TEMPERATURE && temperature == null)
                     temperature = value;
@@ -319,7 +306,7 @@ namespace Melvitia.DelphiToDotNetUtils.RSLogger
             if (result != null && result.State == FloatStateEnum.FloatValue)
                 values[CHANNEL_COMPUTED - 1] = ToRecordUnit(computed, result.Value, false);
 
-            return new LibAnalogSample { Interrupt = data[index + 1], Time = Time(data, index + 2), ChannelsValue = values };
+            return new LibAnalogSample { Interrupt = data[index + 1], Time = LibBytes.Time(data, index + 2), ChannelsValue = values };
         }
 
         /// <summary>

@@ -133,7 +133,7 @@ namespace Melvitia.RecordCodecs.Commeter
 
                     if (channel is AnalogChannel)
                     {
-                        AnalogSample analogSample = new AnalogSample(isStatsSample: true, isValueSample: true);
+                        AnalogSample analogSample = new AnalogSample(true, true);
                         LibDChannelConfiguration configuration = channelsconfiguration[i];
                         Boolean isTemperatureChannel = IsTemperatureChannel(configuration);
                         Boolean isDifferenceChannel = IsDifferenceChannel(configuration);
@@ -160,8 +160,8 @@ namespace Melvitia.RecordCodecs.Commeter
                             value = UnitConverter.ConvertValue(value, TemperatureUnitEnum.Celsius, TemperatureUnitEnum.Fahrenheit, isDifferenceChannel);
                         }
 
-                        analogSample.Value = isValid ? new FloatAndStateCommon(value, ConvertUtils.FloatStateEnum.Ok)
-                                                     : new FloatAndStateCommon(+1, ConvertUtils.FloatStateEnum.SensorFailed);
+                        analogSample.Value = isValid ? new FloatAndStateCommon(value, Utils.ConvertUtils.FloatStateEnum.FloatValue)
+                                                     : new FloatAndStateCommon(+1, Utils.ConvertUtils.FloatStateEnum.SensorFailed);
 
                         // Alarm Lo
                         Boolean alarmLoState;
