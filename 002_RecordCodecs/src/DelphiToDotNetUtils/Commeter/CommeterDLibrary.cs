@@ -18,7 +18,8 @@ namespace DelphiToDotNetUtils
     /// (Melvitia.Utils.ConvertUtils.DateTimeConverts):
     /// 0x01 row: +1 state (0 plain, 1 after an interrupt, 2 fluctuation), +2 time, +6 a 4-byte value
     /// (Melvitia.Types.FloatAndStateCommon) for each existing channel in channel order;
-    /// 0x03 interrupt: +1 cause, +2 begin, +6 end; 0xFF or the end of the data ends the record.
+    /// 0x03 interrupt: +1 cause, +2 begin, +6 end; 0xFF or the end of the data ends the record (see LibBytes.ReadRecord
+    /// for the reports).
     /// </para>
     /// </remarks>
     public class CommeterDLibrary : IDisposable
@@ -33,7 +34,6 @@ namespace DelphiToDotNetUtils
 
         private const byte TAG_ANALOG = 0x01;
         private const byte TAG_INTERRUPT = 0x03;
-        private const byte TAG_END = 0xFF;
 
         #endregion
 
@@ -59,28 +59,13 @@ namespace DelphiToDotNetUtils
         public bool OpenRecord(byte[] data, byte[] config)
         {
             Close();
-            if (data == null)
-                return Fail(0, ErrorCodes.CODEC_RECORD_NULLDATA);
-            if (config == null || config.Length != SIZE_CONFIG)
-                return Fail(0, ErrorCodes.ConfigInvalidLength);
-
-            ReadConfiguration(config);
-            int rowSize = 6 + 4 * ChannelsConfiguration.FindAll(x => x.ChanExists).Count;
-            int index = 0;
-            while (index < data.Length && data[index] != TAG_END)
+            return LibBytes.ReadRecord(data, config, SIZE_CONFIG, ErrorReports, ReadConfiguration, EntrySize, index =>
             {
-                int size = data[index] == TAG_ANALOG ? rowSize : data[index] == TAG_INTERRUPT ? 10 : 0;
-                if (size == 0)
-                    return Fail(index, ErrorCodes.CODEC_UNEXPECTED_DATA);
-                if (index + size > data.Length)
-                    return Fail(index, ErrorCodes.CODEC_TAIL_2_SHORT);
                 if (data[index] == TAG_ANALOG)
                     AnalogSamples.Add(ReadRow(data, index));
                 else
                     AnalogInterrupts.Add(new LibDAnalogInterrupt { Cause = data[index + 1], BeginTime = LibBytes.Time(data, index + 2), EndTime = LibBytes.Time(data, index + 6) });
-                index += size;
-            }
-            return true;
+            });
         }
 
         /// <summary>
@@ -95,10 +80,11 @@ namespace DelphiToDotNetUtils
 
         #region Private methods
 
-        private bool Fail(int position, ErrorCodes code)
+        private int EntrySize(byte tag)
         {
-            ErrorReports.Add(new ErrorReport(position, code));
-            return false;
+            if (tag == TAG_INTERRUPT)
+                return 10;
+            return tag == TAG_ANALOG ? 6 + 4 * ChannelsConfiguration.FindAll(x => x.ChanExists).Count : 0;
         }
 
         private void Close()

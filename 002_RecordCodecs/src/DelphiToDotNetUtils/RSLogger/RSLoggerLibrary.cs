@@ -26,7 +26,7 @@ namespace Melvitia.DelphiToDotNetUtils.RSLogger
     /// (<see cref="FloatAndStateCommon"/>) for each existing analog channel of 1-4 in channel order;
     /// 0x02 binary row: +1 state, +2 time, +6 states (bit n - 1 channel n);
     /// 0x03 analog interrupt: +1 cause, +2 begin, +6 end; 0x04 binary interrupt: +2 begin, +6 end;
-    /// 0xFF or the end of the data ends the record.
+    /// 0xFF or the end of the data ends the record (see LibBytes.ReadRecord for the reports).
     /// </para>
     /// </remarks>
     public class RSLoggerLibrary : IDisposable
@@ -61,7 +61,6 @@ namespace Melvitia.DelphiToDotNetUtils.RSLogger
         private const byte TAG_BINARY = 0x02;
         private const byte TAG_ANALOG_INTERRUPT = 0x03;
         private const byte TAG_BINARY_INTERRUPT = 0x04;
-        private const byte TAG_END = 0xFF;
 
         /// <summary>
         /// Name, unit and whether it is a temperature, of each computed quantity (RecordCompQuan 0-4).
@@ -109,24 +108,7 @@ namespace Melvitia.DelphiToDotNetUtils.RSLogger
         public bool OpenRecord(byte[] data, byte[] config, int fw, DateTime downloadTime)
         {
             Close();
-            if (data == null)
-                return Fail(0, ErrorCodes.CODEC_RECORD_NULLDATA);
-            if (config == null || config.Length != SIZE_CONFIG)
-                return Fail(0, ErrorCodes.ConfigInvalidLength);
-
-            ReadConfiguration(config);
-            int index = 0;
-            while (index < data.Length && data[index] != TAG_END)
-            {
-                int size = EntrySize(data[index]);
-                if (size == 0)
-                    return Fail(index, ErrorCodes.CODEC_UNEXPECTED_DATA);
-                if (index + size > data.Length)
-                    return Fail(index, ErrorCodes.CODEC_TAIL_2_SHORT);
-                ReadEntry(data, index);
-                index += size;
-            }
-            return true;
+            return LibBytes.ReadRecord(data, config, SIZE_CONFIG, ErrorReports, ReadConfiguration, EntrySize, index => ReadEntry(data, index));
         }
 
         /// <summary>
@@ -140,12 +122,6 @@ namespace Melvitia.DelphiToDotNetUtils.RSLogger
         #endregion
 
         #region Private methods
-
-        private bool Fail(int position, ErrorCodes code)
-        {
-            ErrorReports.Add(new ErrorReport(position, code));
-            return false;
-        }
 
         private void Close()
         {
