@@ -37,6 +37,15 @@ namespace DelphiToDotNetUtils
 
         #endregion
 
+        #region Private declarations
+
+        /// <summary>
+        /// Size of a row of the opened record's configuration.
+        /// </summary>
+        private int rowSize;
+
+        #endregion
+
         #region Public properties
 
         /// <summary>
@@ -84,7 +93,7 @@ namespace DelphiToDotNetUtils
         {
             if (tag == TAG_INTERRUPT)
                 return 10;
-            return tag == TAG_ANALOG ? 6 + 4 * ChannelsConfiguration.FindAll(x => x.ChanExists).Count : 0;
+            return tag == TAG_ANALOG ? rowSize : 0;
         }
 
         private void Close()
@@ -124,6 +133,7 @@ namespace DelphiToDotNetUtils
                 channel.ChanDescriptionLen = len;
                 ChannelsConfiguration.Add(channel);
             }
+            rowSize = 6 + 4 * ChannelsConfiguration.FindAll(x => x.ChanExists).Count;
         }
 
         private LibDAnalogSample ReadRow(byte[] data, int index)

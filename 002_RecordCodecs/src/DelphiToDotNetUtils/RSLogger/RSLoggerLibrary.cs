@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using Melvitia.Configuration.Types;
 using Melvitia.Errors;
 using Melvitia.Quantities;
@@ -70,6 +71,15 @@ namespace Melvitia.DelphiToDotNetUtils.RSLogger
             ("Dew point", "°C", true), ("Mixing ratio", "g/kg", false), ("Absolute humidity", "g/m3", false),
             ("Heat index", "°C", true), ("Wind chill", "°C", true)
         };
+
+        #endregion
+
+        #region Private declarations
+
+        /// <summary>
+        /// Size of an analog row of the opened record's configuration.
+        /// </summary>
+        private int analogRowSize;
 
         #endregion
 
@@ -168,6 +178,7 @@ namespace Melvitia.DelphiToDotNetUtils.RSLogger
             }
             Configuration.DiffChannel = RecordChannelsConfiguration[CHANNEL_DIFFERENCE - 1].ChanExists;
             Configuration.DPChannel = RecordChannelsConfiguration[CHANNEL_COMPUTED - 1].ChanExists;
+            analogRowSize = 6 + 4 * MeasuredAnalogChannels().Count();
 
             LibChannelConfiguration computed = RecordChannelsConfiguration[CHANNEL_COMPUTED - 1];
             if (RecordCompQuan >= 0 && RecordCompQuan < COMPUTED.Length)
@@ -210,10 +221,7 @@ namespace Melvitia.DelphiToDotNetUtils.RSLogger
             switch (tag)
             {
                 case TAG_ANALOG:
-                    int count = 0;
-                    foreach (LibChannelConfiguration channel in MeasuredAnalogChannels())
-                        count++;
-                    return 6 + 4 * count;
+                    return analogRowSize;
                 case TAG_BINARY:
                     return 7;
                 case TAG_ANALOG_INTERRUPT:
