@@ -209,6 +209,19 @@ namespace Melvitia.RecordCodecs.Tests
             Assert.Equal(new[] { "Wind chill" }, codec.RecordData.Channels.Where(c => c.PhysicalNumber == 6).Select(c => c.Description));
             // 10 °C in a 40 km/h wind feels like 6 °C
             Assert.Equal(5.97, Of(codec.RecordData, codec.RecordData.Channels[4])[2].Value.Value, 2);
+
+            // channels 1 and 2 temperature, 4 humidity: a failed channel 1 leaves the dew point without a value
+            byte[] config = Config();
+            Channel(config, 2, 1, 1, 0f, 0f, "°C", "Air 2");
+            Channel(config, 4, 1, 2, 0f, 0f, "%", "Humidity");
+            byte[] row = new byte[18];
+            Row(row, 0, 0, T0, 0f, 19f);
+            TestBytes.Error(row, 6, 2);
+            TestBytes.F32(row, 14, 50f);
+            codec = new CodecRSLogger(row, config, 7, DevInfo(), true);
+            Assert.True(codec.Decode(), codec.ErrorReportsToString());
+            Channel dewPoint = codec.RecordData.Channels.Single(c => c.PhysicalNumber == 6);
+            Assert.Equal(FloatStateEnum.SensorFailed, Of(codec.RecordData, dewPoint).Single().Value.State);
         }
 
         [Fact]

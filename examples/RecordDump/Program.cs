@@ -53,13 +53,13 @@ namespace RecordDump
 
         private static Codec Create(string name, string[] files)
         {
+            if (files.Length < (name == "sgx" ? 1 : name == "ulogger" || name == "rslogger" ? 3 : 2))
+                return null;
             switch (name)
             {
                 case "multilogger":
                     return new CodecMultilogger(Read(files, 0), Read(files, 1), Read(files, 2), Read(files, 3), files.Length > 2);
                 case "ulogger":
-                    if (files.Length < 3)
-                        return null;
                     byte[] fw = files[2].Split('.').Select(byte.Parse).ToArray();
                     return new CodecULogger(Read(files, 0), Read(files, 1), Read(files, 3), null, files.Length > 3, fw);
                 case "rslogger":
@@ -84,6 +84,8 @@ namespace RecordDump
                     return binary.State ? "on" : "off";
                 case InterruptSample interrupt:
                     return string.Format("interrupted since {0:yyyy-MM-dd HH:mm:ss}: {1}", interrupt.DateTimeBefore, interrupt.CauseText);
+                case ModemSampleULogger modem:
+                    return string.Format("modem error {0:X8}", modem.ModemErrorCode);
                 case AlarmSample alarm:
                     return string.Format("{0} alarms {1:X4}/{2:X4}", alarm.ActionText, alarm.Alarm1States, alarm.Alarm2States);
                 default:

@@ -265,11 +265,8 @@ namespace Melvitia.DelphiToDotNetUtils.RSLogger
             FloatAndStateCommon temperature = null, humidity = null, windSpeed = null;
             foreach (LibChannelConfiguration channel in MeasuredAnalogChannels())
             {
-                float? read = LibBytes.Value(data, o);
+                FloatAndStateCommon value = new FloatAndStateCommon(data, o);
                 o += 4;
-                if (!read.HasValue)
-                    continue;
-                FloatAndStateCommon value = new FloatAndStateCommon(read.Value);
                 int type = channel.ChanType & 15;
                 if (type == TYPE_TEMPERATURE && temperature == null)
                     temperature = value;
@@ -277,6 +274,8 @@ namespace Melvitia.DelphiToDotNetUtils.RSLogger
                     humidity = value;
                 else if (type == TYPE_WIND_SPEED && windSpeed == null)
                     windSpeed = value;
+                if (value.State != FloatStateEnum.FloatValue)
+                    continue;
                 celsius[channel.ChanNumber - 1] = value.Value;
                 values[channel.ChanNumber - 1] = ToRecordUnit(channel, value.Value, false);
             }
@@ -286,7 +285,7 @@ namespace Melvitia.DelphiToDotNetUtils.RSLogger
                 values[CHANNEL_DIFFERENCE - 1] = ToRecordUnit(difference, celsius[0].Value - celsius[1].Value, true);
 
             LibChannelConfiguration computed = RecordChannelsConfiguration[CHANNEL_COMPUTED - 1];
-            FloatAndState result = Configuration.DPChannel && temperature != null ? Compute(temperature, humidity, windSpeed) : null;
+            FloatAndState result = Configuration.DPChannel && IsGood(temperature) ? Compute(temperature, humidity, windSpeed) : null;
             if (result != null && result.State == FloatStateEnum.FloatValue)
                 values[CHANNEL_COMPUTED - 1] = ToRecordUnit(computed, result.Value, false);
 
@@ -295,13 +294,13 @@ namespace Melvitia.DelphiToDotNetUtils.RSLogger
 
         /// <summary>
         /// The quantity <see cref="RecordCompQuan"/> of a temperature in °C and a humidity or wind speed;
-        /// null without the measured values it needs.
+        /// null without the good measured values it needs.
         /// </summary>
         private FloatAndState Compute(FloatAndState temperature, FloatAndState humidity, FloatAndState windSpeed)
         {
             if (RecordCompQuan == 4)
-                return windSpeed == null ? null : Calculations.CalcWindChill(temperature, windSpeed);
-            if (humidity == null)
+                return IsGood(windSpeed) ? Calculations.CalcWindChill(temperature, windSpeed) : null;
+            if (!IsGood(humidity))
                 return null;
             switch (RecordCompQuan)
             {
@@ -311,6 +310,14 @@ namespace Melvitia.DelphiToDotNetUtils.RSLogger
                 case 3: return Calculations.CalcHeatIndex(temperature, humidity, STANDARD_PRESSURE);
                 default: return null;
             }
+        }
+
+        /// <summary>
+        /// True for a value that is there and good.
+        /// </summary>
+        private static bool IsGood(FloatAndState value)
+        {
+            return value != null && value.State == FloatStateEnum.FloatValue;
         }
 
         /// <summary>
