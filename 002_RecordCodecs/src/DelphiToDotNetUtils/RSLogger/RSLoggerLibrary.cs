@@ -274,7 +274,7 @@ namespace Melvitia.DelphiToDotNetUtils.RSLogger
                     humidity = value;
                 else if (type == TYPE_WIND_SPEED && windSpeed == null)
                     windSpeed = value;
-                if (value.State != FloatStateEnum.FloatValue)
+                if (!IsGood(value))
                     continue;
                 celsius[channel.ChanNumber - 1] = value.Value;
                 values[channel.ChanNumber - 1] = ToRecordUnit(channel, value.Value, false);
@@ -286,7 +286,7 @@ namespace Melvitia.DelphiToDotNetUtils.RSLogger
 
             LibChannelConfiguration computed = RecordChannelsConfiguration[CHANNEL_COMPUTED - 1];
             FloatAndState result = Configuration.DPChannel && IsGood(temperature) ? Compute(temperature, humidity, windSpeed) : null;
-            if (result != null && result.State == FloatStateEnum.FloatValue)
+            if (IsGood(result))
                 values[CHANNEL_COMPUTED - 1] = ToRecordUnit(computed, result.Value, false);
 
             return new LibAnalogSample { Interrupt = data[index + 1], Time = LibBytes.Time(data, index + 2), ChannelsValue = values };
