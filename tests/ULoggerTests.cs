@@ -87,7 +87,7 @@ namespace Melvitia.RecordCodecs.Tests
             TestBytes.U16(d, o + 2, 0xFFD8);
             TestBytes.Time(d, o + 4, T0.AddSeconds(70));
             d[o + 8] = 0x41;
-            d[o + 9] = 0x03;
+            d[o + 9] = 0xB3;
             d[o + 10] = 5;
             d[o + 11] = 2;
             TestBytes.U32(d, o + 12, 0xFFFFFFFF);
@@ -136,7 +136,7 @@ namespace Melvitia.RecordCodecs.Tests
 
             ModemSampleULogger m = Assert.IsType<ModemSampleULogger>(Assert.Single(data.Samples, s => s.ChannelId == modem.Id));
             Assert.Equal(AlarmAction.ModemSendingError, m.Action);
-            Assert.Equal(0x41030502u, m.ModemErrorCode);
+            Assert.Equal(0x41B30502u, m.ModemErrorCode);
             Assert.True(m.MessageBufferOverrun && m.SendingAlarmSMSFailed && m.NotSentToRecipient0 && m.NotSentToRecipient1);
             Assert.False(m.SendingOtherSMSFailed || m.NotSentToRecipient2);
 

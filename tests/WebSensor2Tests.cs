@@ -194,6 +194,8 @@ namespace Melvitia.RecordCodecs.Tests
             Assert.Equal("TYPE_DIGI", defs.StatTypes[0x40 | 0x01 | 0x10]);
             Assert.Equal("Taupunkt", defs.Texts[defs.CvQuantities[0x08]]["DE"]);
             Assert.Equal("Closed", defs.Texts[defs.BinDryContactTexts[1]]["EN"]);
+            Assert.Equal(("Low", "High"), (defs.Texts[defs.BinVoltageContactTexts[0]]["EN"], defs.Texts[defs.BinVoltageContactTexts[1]]["EN"]));
+            Assert.Equal(("Dry", "Flooded"), (defs.Texts[defs.BinFloodDetectorTexts[0]]["EN"], defs.Texts[defs.BinFloodDetectorTexts[1]]["EN"]));
         }
     }
 }

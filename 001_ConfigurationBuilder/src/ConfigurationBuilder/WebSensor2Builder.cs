@@ -673,12 +673,12 @@ namespace Melvitia.Configuration.Builder.WebSensor2
 
         public Dictionary<int, string> BinVoltageContactTexts = new Dictionary<int, string>
         {
-            { BIN_STATE_0, KEY_TEXT_OPEN }, { BIN_STATE_1, KEY_TEXT_CLOSED }
+            { BIN_STATE_0, KEY_TEXT_LOW }, { BIN_STATE_1, KEY_TEXT_HIGH }
         };
 
         public Dictionary<int, string> BinFloodDetectorTexts = new Dictionary<int, string>
         {
-            { BIN_STATE_0, KEY_TEXT_OPEN }, { BIN_STATE_1, KEY_TEXT_CLOSED }
+            { BIN_STATE_0, KEY_TEXT_DRY }, { BIN_STATE_1, KEY_TEXT_FLOODED }
         };
 
         #endregion

@@ -19,11 +19,13 @@ namespace Melvitia.RecordCodecs
                 CommonBools = new BitVector32(data);
             }
         }
+        private byte modemStatusL;
         public byte ModemStatusL
         {
-            get { return (byte)(CommonBools.Data >> POS_STATUS_L); }
+            get { return (byte)(modemStatusL & ~0x1F | (int)((uint)CommonBools.Data >> POS_STATUS_L)); }
             set
             {
+                modemStatusL = value;
                 int data = (CommonBools.Data & 0x07FFFFFF | (value << POS_STATUS_L));
                 CommonBools = new BitVector32(data);
             }
