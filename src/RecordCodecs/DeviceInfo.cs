@@ -1,4 +1,5 @@
 using Melvitia.Types;
+using Melvitia.RecordCodecs.Constants;
 
 namespace Melvitia.RecordCodecs
 {
@@ -10,7 +11,7 @@ namespace Melvitia.RecordCodecs
         {
             get
             {
-                return string.Format("{0:X}.{1:X}.{2:X2}", Firmware[0] / 0x10, Firmware[0] % 0x10, Firmware[1]);
+                return string.Format(StrConst.FmtFWHexToString, Firmware[0] / 0x10, Firmware[0] % 0x10, Firmware[1]);
             }
         }
 
@@ -18,7 +19,7 @@ namespace Melvitia.RecordCodecs
         {
             get
             {
-                return string.Format("{0}.{1}.{2}", Firmware[0] / 0x10, Firmware[0] % 0x10, Firmware[1]);
+                return string.Format(StrConst.FmtFWToString, Firmware[0] / 0x10, Firmware[0] % 0x10, Firmware[1]);
             }
         }
 
@@ -27,12 +28,12 @@ namespace Melvitia.RecordCodecs
 
         public string FirmwareXHexBinding
         {
-            get { return string.Format("{0:X}-{1:X}-{2:X}.{3:X}", FirmwareX[0], FirmwareX[1], FirmwareX[2], FirmwareX[3]); }
+            get { return string.Format(StrConst.FmtFWHexBinding, FirmwareX[0], FirmwareX[1], FirmwareX[2], FirmwareX[3]); }
         }
 
         public string FirmwareXToString
         {
-            get { return string.Format("{0}-{1}-{2}.{3:D2}", FirmwareX[0], FirmwareX[1], FirmwareX[2], FirmwareX[3]); }
+            get { return string.Format(StrConst.FmtFWBinding, FirmwareX[0], FirmwareX[1], FirmwareX[2], FirmwareX[3]); }
         }
     }
 }

@@ -1,4 +1,5 @@
 using Melvitia.Types;
+using Melvitia.RecordCodecs.Constants;
 using Melvitia.Utils;
 using Melvitia.Utils.ConvertUtils;
 using System;
@@ -18,13 +19,13 @@ namespace Melvitia.RecordCodecs
         public DisplayValue(byte[] input, int index)
         {
             if (index < 0)
-                throw new ArgumentException("index 'input' must be positive.");
+                throw new ArgumentException(StrConst.FixExceptionInputIsNotPositive);
 
             if (input == null)
-                throw new ArgumentException("Argument 'input' must not be null.");
+                throw new ArgumentException(StrConst.FixExceptionInputIsNull);
 
             if ((input.Length - index) < 24)
-                throw new ArgumentException("Argument 'input' has an invalid length.");
+                throw new ArgumentException(StrConst.FixExceptionInputInvalidLength);
 
             Value = new FloatAndStateCommon(input, index);
             ValueMin = new FloatAndStateCommon(input, index + 4);

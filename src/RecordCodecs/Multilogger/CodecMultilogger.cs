@@ -11,6 +11,7 @@ using Melvitia.Configuration.Types;
 using Melvitia.CommunicationLibraryCommon.Protocols.BeltevoProtocols.MultiloggerProtocol;
 using Melvitia.CommunicationLibraryCommon.Protocols.BeltevoProtocols;
 using Melvitia.MSXUtils;
+using Melvitia.RecordCodecs.Constants;
 
 namespace Melvitia.RecordCodecs.Multilogger
 {
@@ -226,9 +227,9 @@ namespace Melvitia.RecordCodecs.Multilogger
         {
             DeviceInput configInput = config.Inputs.Find(_input => _input.Number == configChannel.Input);
             if (configInput == null)
-                throw new InvalidOperationException("Codec.CreateBinaryChannel: Corrupted integrity of configuration");
+                throw new InvalidOperationException(StrConst.FixExceptionConfigIntegrity);
             if (!configInput.IsProbeBinary)
-                throw new InvalidOperationException("Codec.CreateBinaryChannel: Channel must be binary.");
+                throw new InvalidOperationException(StrConst.FixExceptionBinaryChannelExpected);
 
             channel = new BinaryChannel();
 
@@ -255,7 +256,7 @@ namespace Melvitia.RecordCodecs.Multilogger
         {
             ChannelMultilogger.DataTypeEnum dataType = configChannel.GetDataType(config.Inputs);
             if (dataType != ChannelMultilogger.DataTypeEnum.ANALOG && dataType != ChannelMultilogger.DataTypeEnum.UNKNOWN)
-                throw new InvalidOperationException("Codec.CreateAnalogChannel: Channel must be analog (or unknown).");
+                throw new InvalidOperationException(StrConst.FixExceptionAnalogChannelExpected);
 
             AnalogChannel analogChannel = new AnalogChannel();
 

@@ -7,6 +7,7 @@ using Melvitia.Configuration.Types.ULogger;
 using Melvitia.Errors;
 using Melvitia.MSXUtils;
 using Melvitia.Quantities;
+using Melvitia.RecordCodecs.Constants;
 using Melvitia.RecordCodecs.Resources;
 using Melvitia.Types;
 using Melvitia.Utils.ConvertUtils;
@@ -294,7 +295,7 @@ namespace Melvitia.RecordCodecs.ULogger
         {
             if (!configChannel.IsBinar)
             {
-                throw new InvalidOperationException("Codec.CreateBinaryChannel: Channel must be binary.");
+                throw new InvalidOperationException(StrConst.FixExceptionBinaryChannelExpected);
             }
 
             var channelNumber = configChannel.Number;
@@ -326,7 +327,7 @@ namespace Melvitia.RecordCodecs.ULogger
         {
             if (configChannel.IsBinar)
             {
-                throw new InvalidOperationException("Codec.CreateAnalogChannel: Channel must be analog (or unknown).");
+                throw new InvalidOperationException(StrConst.FixExceptionAnalogChannelExpected);
             }
 
             return new AnalogChannel
