@@ -510,7 +510,7 @@ namespace Melvitia.RecordCodecs.Multilogger
 
         private void DecodeAnalogSamples(bool analogAverage, ref DateTime dateTime, int intervalSeconds)
         {
-            int sizeAnalogSample = analogAverage ? 12 : 4;
+            int sizeAnalogSample = analogAverage ? 3 * SIZE_ANALOG_VALUE : SIZE_ANALOG_VALUE;
             int minRest = rawDataTail - sizeAnalogSample * lastPageAnalogChannelsCount;
             if (rawDataIndex > minRest)
             {
@@ -564,14 +564,14 @@ namespace Melvitia.RecordCodecs.Multilogger
                         sample.Alarm1State = alarm1State;
                         sample.Alarm2State = alarm2State;
                         sample.Value = new FloatAndStateCommon(rawData, rawDataIndex);
-                        rawDataIndex += 4; // SIZE_ANALOG_VALUE;
+                        rawDataIndex += SIZE_ANALOG_VALUE;
                         if (sample is AnalogAverageSample)
                         {
                             (sample as AnalogAverageSample).ValueMin = new FloatAndStateCommon(rawData, rawDataIndex);
                             AnalogAverageSample avgSample = sample as AnalogAverageSample;
-                            rawDataIndex += 4; // SIZE_ANALOG_VALUE;
+                            rawDataIndex += SIZE_ANALOG_VALUE;
                             avgSample.ValueMax = new FloatAndStateCommon(rawData, rawDataIndex);
-                            rawDataIndex += 4; // SIZE_ANALOG_VALUE;
+                            rawDataIndex += SIZE_ANALOG_VALUE;
                         }
                         RecordData.Samples.Add(sample);
                         lastAddedAnalogSamplesCount++;
@@ -660,7 +660,7 @@ namespace Melvitia.RecordCodecs.Multilogger
 
         private void DecodeMuteRecord(ref DateTime dateTime, AlarmAction action)
         {
-            if (rawDataIndex > rawDataTail - 12)
+            if (rawDataIndex > rawDataTail - SIZE_MUTE_RECORD)
             {
                 ErrorReports.Add(new ErrorReport(rawDataIndex, ErrorCodes.CODEC_UNEXPECTED_MUTERECORD));
                 rawDataIndex = rawDataTail;
@@ -671,7 +671,7 @@ namespace Melvitia.RecordCodecs.Multilogger
             ushort status = (ushort)(rawData[rawDataIndex + POS_DATA_STATUS_WORD] + 256 * rawData[rawDataIndex + POS_DATA_STATUS_WORD + 1]);
             DecodeAlarmSample(false, dateTime, action, lastAlarms1, lastAlarms1, lastAlarms2, lastAlarms2, oldStatus, status);
             lastStatusWord = status;
-            rawDataIndex += 12;
+            rawDataIndex += SIZE_MUTE_RECORD;
         }
 
         private void DecodePage(int pageNumber, bool pageFirst)
@@ -684,7 +684,7 @@ namespace Melvitia.RecordCodecs.Multilogger
             bool analogAverage, fixedRecord;
 
             // DECODE HEAD
-            if (BitConverter.ToUInt16(rawData, rawDataIndex + 2) == PART_MARK_HEAD_SIMPLE)
+            if (BitConverter.ToUInt16(rawData, rawDataIndex + POS_HEAD_PART_MARK) == PART_MARK_HEAD_SIMPLE)
                 // Simple head 
                 DecodeSimpleHead(pageFirst, out dateTime, out intervalSeconds, out analogAverage, out fixedRecord);
             else
@@ -695,7 +695,7 @@ namespace Melvitia.RecordCodecs.Multilogger
             bool analog = lastPageAnalogChannelsCount > 0;
             do
             {
-                ushort partMark = BitConverter.ToUInt16(rawData, rawDataIndex + 2);
+                ushort partMark = BitConverter.ToUInt16(rawData, rawDataIndex + POS_DATA_PART_MARK);
                 if (BitConverter.ToUInt32(rawData, rawDataIndex) == FULL_MARK_RECORD_END)
                     // No more data.
                     rawDataIndex = rawDataTail;
@@ -811,7 +811,7 @@ namespace Melvitia.RecordCodecs.Multilogger
                 deviceInfo.Aux0 = rawDevInfo[30];
                 deviceInfo.Aux1 = rawDevInfo[31];
                 deviceInfo.Values = new DisplayValue[16];
-                for (byte b = 0; b < sizeof(byte) * 16; b++)
+                for (byte b = 0; b < deviceInfo.Values.Length; b++)
                 {
                     deviceInfo.Values[b] = new DisplayValue(rawDevInfo, 32 + b * SIZE_HEAD_SIMPLE);
                 }
