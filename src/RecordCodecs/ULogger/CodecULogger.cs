@@ -161,41 +161,40 @@ namespace Melvitia.RecordCodecs.ULogger
         {
             pageIndexes.Clear();
 
-            var iDataSize = 0;
-            var iDataTail = rawData.Length % SIZE_RECORD_PAGE;
+            var rawDataPagesTail = rawData.Length % SIZE_RECORD_PAGE;
 
-            if (iDataTail == 0)
+            if (rawDataPagesTail == 0)
             {
-                iDataTail = rawData.Length;
+                rawDataPagesTail = rawData.Length;
             }
             else
             {
-                iDataTail = rawData.Length - iDataTail;
-                ErrorReports.Add(new ErrorReport(iDataTail, ErrorCodes.RawDataLengthIsNotMultipleOfPage));
+                rawDataPagesTail = rawData.Length - rawDataPagesTail;
+                ErrorReports.Add(new ErrorReport(rawDataPagesTail, ErrorCodes.RawDataLengthIsNotMultipleOfPage));
             }
 
-            iDataSize = 0;
-            while (iDataSize < iDataTail)
+            var pageOffset = 0;
+            while (pageOffset < rawDataPagesTail)
             {
-                var fullMark = BitConverter.ToUInt32(rawData, iDataSize);
-                if (rawData[iDataSize + POS_HEAD_PART_MARK] != ID_BYTE_EMPTY_PAGE && fullMark != FULL_MARK_RECORD_END)
+                var fullMark = BitConverter.ToUInt32(rawData, pageOffset);
+                if (rawData[pageOffset + POS_HEAD_PART_MARK] != ID_BYTE_EMPTY_PAGE && fullMark != FULL_MARK_RECORD_END)
                 {
-                    var partMark = BitConverter.ToUInt16(rawData, iDataSize + POS_HEAD_PART_MARK);
+                    var partMark = BitConverter.ToUInt16(rawData, pageOffset + POS_HEAD_PART_MARK);
 
                     if (partMark == PART_MARK_HEAD_SIMPLE || partMark == PART_MARK_HEAD_EXTEND)
                     {
-                        pageIndexes.Add(iDataSize);
+                        pageIndexes.Add(pageOffset);
                     }
                     else
                     {
-                        ErrorReports.Add(new ErrorReport(iDataSize, ErrorCodes.PageIsMarkedAsValidButHasInvalidHeadType));
+                        ErrorReports.Add(new ErrorReport(pageOffset, ErrorCodes.PageIsMarkedAsValidButHasInvalidHeadType));
                     }
                 }
                 else
                 {
-                    ErrorReports.Add(new ErrorReport(iDataSize, ErrorCodes.PageIsNotMarkedAsValidAndWasIgnored));
+                    ErrorReports.Add(new ErrorReport(pageOffset, ErrorCodes.PageIsNotMarkedAsValidAndWasIgnored));
                 }
-                iDataSize = iDataSize + SIZE_RECORD_PAGE;
+                pageOffset = pageOffset + SIZE_RECORD_PAGE;
             }
 
             pageIndexes.Sort(delegate (int x, int y)
@@ -1059,39 +1058,36 @@ namespace Melvitia.RecordCodecs.ULogger
 
                 #region "Dopočtené hodnoty"
 
-                var asT = sT as AnalogSample;
-                var asRH = sRH as AnalogSample;
-                var asP = sP as AnalogSample;
-                if (asT != null && asRH != null && computedQuantities.Count > 0)
+                if (sT != null && sRH != null && computedQuantities.Count > 0)
                 {
                     //At first adjust T to °C
-                    AdjustTemperature(ref asT);
+                    AdjustTemperature(ref sT);
                     //Set and convert standard/default pressure Pa or A and check enable alarms - on same channel Id with same alarm, signalization
-                    AdjustPressure(analogAverage, ref asP);
+                    AdjustPressure(analogAverage, ref sP);
 
                     if (computedQuantities.Contains(ComputedQuantitiesEnum.AbsHumidityComputedQuantityType))
                     {
-                        var sample = CreateComputedSample(lastChannelId_AH, Quantities.Calculations.CalcAbsHum, asT, asRH, asP);
+                        var sample = CreateComputedSample(lastChannelId_AH, Quantities.Calculations.CalcAbsHum, sT, sRH, sP);
                         RecordData.Samples.Add(sample);
                     }
                     if (computedQuantities.Contains(ComputedQuantitiesEnum.SpecHumidityComputedQuantityType))
                     {
-                        var sample = CreateComputedSample(lastChannelId_SH, Quantities.Calculations.CalcSpecHum, asT, asRH, asP);
+                        var sample = CreateComputedSample(lastChannelId_SH, Quantities.Calculations.CalcSpecHum, sT, sRH, sP);
                         RecordData.Samples.Add(sample);
                     }
                     if (computedQuantities.Contains(ComputedQuantitiesEnum.MixRatioComputedQuantityType))
                     {
-                        var sample = CreateComputedSample(lastChannelId_MR, Quantities.Calculations.CalcMixRatio, asT, asRH, asP);
+                        var sample = CreateComputedSample(lastChannelId_MR, Quantities.Calculations.CalcMixRatio, sT, sRH, sP);
                         RecordData.Samples.Add(sample);
                     }
                     if (computedQuantities.Contains(ComputedQuantitiesEnum.SpecEnthalpyComputedQuantityType))
                     {
-                        var sample = CreateComputedSample(lastChannelId_SE, Quantities.Calculations.CalcSpecEnth, asT, asRH, asP);
+                        var sample = CreateComputedSample(lastChannelId_SE, Quantities.Calculations.CalcSpecEnth, sT, sRH, sP);
                         RecordData.Samples.Add(sample);
                     }
                     if (computedQuantities.Contains(ComputedQuantitiesEnum.HumIndexComputedQuantityType))
                     {
-                        var sample = CreateComputedSample(lastChannelId_HI, Quantities.Calculations.CalcHumIndex, asT, asRH, asP);
+                        var sample = CreateComputedSample(lastChannelId_HI, Quantities.Calculations.CalcHumIndex, sT, sRH, sP);
                         RecordData.Samples.Add(sample);
                     }
                 }
@@ -1136,7 +1132,7 @@ namespace Melvitia.RecordCodecs.ULogger
 
         private void DecodeBinaryRecord(ref DateTime dateTime, AlarmAction action)
         {
-            if (rawDataIndex > rawDataTail - 12)
+            if (rawDataIndex > rawDataTail - SIZE_BINARY_RECORD)
             {
                 ErrorReports.Add(new ErrorReport(rawDataIndex, ErrorCodes.BinaryRecordIsTooShortAndWasIgnored));
                 rawDataIndex = rawDataTail;
@@ -1170,7 +1166,7 @@ namespace Melvitia.RecordCodecs.ULogger
                     }
                 }
 
-                dateTime = DateTimeConverts.BytesToDateTime(rawData, rawDataIndex + POS_HEAD_DATE_TIME);
+                dateTime = DateTimeConverts.BytesToDateTime(rawData, rawDataIndex + POS_DATA_DATE_TIME);
                 var newAlarms1 = lastAlarms1;
                 var newAlarms2 = lastAlarms2;
 
@@ -1215,7 +1211,7 @@ namespace Melvitia.RecordCodecs.ULogger
                 lastAlarms1 = newAlarms1;
                 lastAlarms2 = newAlarms2;
                 lastStatusWord = statusWord;
-                rawDataIndex += 12;
+                rawDataIndex += SIZE_BINARY_RECORD;
             }
         }
 
@@ -1241,14 +1237,14 @@ namespace Melvitia.RecordCodecs.ULogger
 
         private void DecodeMuteRecord(ref DateTime dateTime, AlarmAction action)
         {
-            if (rawDataIndex > rawDataTail - 12)
+            if (rawDataIndex > rawDataTail - SIZE_MUTE_RECORD)
             {
                 ErrorReports.Add(new ErrorReport(rawDataIndex, ErrorCodes.MuteRecordIsTooShortAndWasIgnored));
                 rawDataIndex = rawDataTail;
             }
             else
             {
-                dateTime = DateTimeConverts.BytesToDateTime(rawData, rawDataIndex + POS_HEAD_DATE_TIME);
+                dateTime = DateTimeConverts.BytesToDateTime(rawData, rawDataIndex + POS_DATA_DATE_TIME);
                 var oldStatusWord = (UInt16)(rawData[rawDataIndex + POS_MUTE_OLD_STATUS_WORD] + (256 * rawData[rawDataIndex + POS_MUTE_OLD_STATUS_WORD + 1]));
                 var statusWord = (UInt16)(rawData[rawDataIndex + POS_DATA_STATUS_WORD] + (256 * rawData[rawDataIndex + POS_DATA_STATUS_WORD + 1]));
                 if (lastRecordTerminated)
@@ -1258,7 +1254,7 @@ namespace Melvitia.RecordCodecs.ULogger
                 }
                 DecodeAlarmSample(false, dateTime, action, lastAlarms1, lastAlarms1, lastAlarms2, lastAlarms2, oldStatusWord, statusWord);
                 lastStatusWord = statusWord;
-                rawDataIndex += 12;
+                rawDataIndex += SIZE_MUTE_RECORD;
             }
         }
 
@@ -1286,48 +1282,48 @@ namespace Melvitia.RecordCodecs.ULogger
             do
             {
                 var fullMark = BitConverter.ToUInt32(rawData, rawDataIndex);
-                var partMarkX = BitConverter.ToUInt16(rawData, rawDataIndex + POS_HEAD_PART_MARK);
+                var dataPartMark = BitConverter.ToUInt16(rawData, rawDataIndex + POS_DATA_PART_MARK);
 
                 if (fullMark == FULL_MARK_RECORD_END)
                 {
                     rawDataIndex = rawDataTail;
                 }
-                else if (partMarkX == PART_MARK_BINARY_RECORD)
+                else if (dataPartMark == PART_MARK_BINARY_RECORD)
                 {
                     analogRecordExpected = false;
                     DecodeBinaryRecord(ref dateTime, AlarmAction.None);
                 }
-                else if (partMarkX == PART_MARK_BINARY_STOP_DEV)
+                else if (dataPartMark == PART_MARK_BINARY_STOP_DEV)
                 {
                     analogRecordExpected = false;
                     DecodeBinaryRecord(ref dateTime, AlarmAction.RecOffFromDevice);
                 }
-                else if (partMarkX == PART_MARK_BINARY_STOP_COMP)
+                else if (dataPartMark == PART_MARK_BINARY_STOP_COMP)
                 {
                     analogRecordExpected = false;
                     DecodeBinaryRecord(ref dateTime, AlarmAction.RecOffFromComputer);
                 }
-                else if (partMarkX == PART_MARK_BINARY_STOP_FIRM)
+                else if (dataPartMark == PART_MARK_BINARY_STOP_FIRM)
                 {
                     analogRecordExpected = false;
                     DecodeBinaryRecord(ref dateTime, AlarmAction.RecOffFromFirmware);
                 }
-                else if (partMarkX == PART_MARK_BINARY_FAIL_SEND)
+                else if (dataPartMark == PART_MARK_BINARY_FAIL_SEND)
                 {
                     analogRecordExpected = false;
                     DecodeBinaryRecord(ref dateTime, AlarmAction.ModemSendingError);
                 }
-                else if (partMarkX == PART_MARK_ANALOG_RECORD)
+                else if (dataPartMark == PART_MARK_ANALOG_RECORD)
                 {
                     analogRecordExpected = (lastPageAnalogChannelsCount > 0);
                     DecodeAnalogRecord(ref dateTime);
                 }
-                else if (partMarkX == PART_MARK_ALARM_STOP_DEV)
+                else if (dataPartMark == PART_MARK_ALARM_STOP_DEV)
                 {
                     analogRecordExpected = false;
                     DecodeMuteRecord(ref dateTime, AlarmAction.MuteFromDevice);
                 }
-                else if (partMarkX == PART_MARK_ALARM_STOP_COMP)
+                else if (dataPartMark == PART_MARK_ALARM_STOP_COMP)
                 {
                     analogRecordExpected = false;
                     DecodeMuteRecord(ref dateTime, AlarmAction.MuteFromComputer);
@@ -1356,12 +1352,12 @@ namespace Melvitia.RecordCodecs.ULogger
             Byte[] rawDevInfo,
             Byte[] rawRecInfo,
             Boolean decodeDevInfoRequested,
-            Byte[] aFW)
+            Byte[] firmware)
             : base(rawData, rawConfig, rawRecInfo)
         {
             this.rawDevInfo = rawDevInfo;
             this.decodeDevInfoRequested = decodeDevInfoRequested;
-            this.firmware = new Melvitia.Types.FirmwareMelvitiaType(aFW);
+            this.firmware = new Melvitia.Types.FirmwareMelvitiaType(firmware);
 
             this.computedQuantities = new HashSet<ComputedQuantitiesEnum>
             {
