@@ -16,7 +16,7 @@ namespace Melvitia.RecordCodecs.RSLogger
     public class CodecRSLogger : Codec
     {
 
-        #region Constantes
+        #region Constants
 
         private const int CHANNELS_MAX_COUNT = 6;
         private const int SIZE_RAW_CONFIG = 512;
@@ -26,7 +26,7 @@ namespace Melvitia.RecordCodecs.RSLogger
 
         #endregion
 
-        #region Atributos
+        #region Fields
 
         private int fw;
         private byte[] rawDevInfo;
@@ -148,10 +148,10 @@ namespace Melvitia.RecordCodecs.RSLogger
         }
 
         private static bool IsDifferenceChannel(RSLoggerLibrary library, LibChannelConfiguration lChanConf)
-            => library.Configuration.DiffChannel && lChanConf.ChanNumber == 5;
+            => library.Configuration.DiffChannel && lChanConf.ChanNumber == CHANNEL_DIFFERENCE;
 
         private static bool IsComputedHumidityChannel(RSLoggerLibrary library, LibChannelConfiguration lChanConf)
-            => library.Configuration.DPChannel && lChanConf.ChanNumber == 6;
+            => library.Configuration.DPChannel && lChanConf.ChanNumber == CHANNEL_COMP_HUM;
 
         private static bool IsDewPointChannel(RSLoggerLibrary library, LibChannelConfiguration lChanConf)
             => IsComputedHumidityChannel(library, lChanConf) &&
@@ -168,7 +168,7 @@ namespace Melvitia.RecordCodecs.RSLogger
         private void DecodeDevice(RSLoggerLibrary library)
         {
             LibConfiguration lConf = library.Configuration;
-            Melvitia.Types.DeviceTypes models = new DeviceTypes();
+            DeviceTypes models = new DeviceTypes();
             Device device = new Device()
             {
                 Id = 1,
@@ -241,10 +241,10 @@ namespace Melvitia.RecordCodecs.RSLogger
         private bool DecodeComputedHumidityChannel(RSLoggerLibrary library)
         {
             List<LibChannelConfiguration> lChanConfs = library.RecordChannelsConfiguration;
-            int channels = lChanConfs.FindLastIndex((LibChannelConfiguration x) => x.ChanNumber == CHANNEL_COMP_HUM && x.ChanExists);
-            if (channels >= 0)
+            int channelIndex = lChanConfs.FindLastIndex((LibChannelConfiguration x) => x.ChanNumber == CHANNEL_COMP_HUM && x.ChanExists);
+            if (channelIndex >= 0)
             {
-                DecodeAnalogOrBinaryChannel(lChanConfs[channels]);
+                DecodeAnalogOrBinaryChannel(lChanConfs[channelIndex]);
                 return true;
             }
             return false;
@@ -272,18 +272,6 @@ namespace Melvitia.RecordCodecs.RSLogger
             sample.Value = isValid
                 ? new FloatAndStateCommon(value, Utils.ConvertUtils.FloatStateEnum.FloatValue)
                 : new FloatAndStateCommon(1.0f, Utils.ConvertUtils.FloatStateEnum.SensorFailed);
-            if (lChanConf.ChanNumber == 1)
-                lChanConf.ChanNumber = 1;
-            if (lChanConf.ChanNumber == 2)
-                lChanConf.ChanNumber = 2;
-            if (lChanConf.ChanNumber == 3)
-                lChanConf.ChanNumber = 3;
-            if (lChanConf.ChanNumber == 4)
-                lChanConf.ChanNumber = 4;
-            if (lChanConf.ChanNumber == 5)
-                lChanConf.ChanNumber = 5;
-            if (lChanConf.ChanNumber == 6)
-                lChanConf.ChanNumber = 6;
 
             bool alarmState1, alarmState2;
             if (lChanConf.ChanAlarm)
@@ -354,7 +342,7 @@ namespace Melvitia.RecordCodecs.RSLogger
                     LibBinarSample lSample = lSamples[j];
 
                     bool interrupt = lSample.Interrupt == 1;
-                    bool interrupt2 = lSample.Interrupt == 2;
+                    bool fluctuation = lSample.Interrupt == 2;
                     DateTime sampleTime = DateTime.FromOADate(lSample.Time);
 
                     for (int z = 0; z < channels; z++)
@@ -376,7 +364,7 @@ namespace Melvitia.RecordCodecs.RSLogger
                             BinarySample sample = new BinarySample(false, true);
                             sample.ChannelId = channel.Id;
                             sample.Interrupt = interrupt;
-                            sample.Fluctuation = interrupt2;
+                            sample.Fluctuation = fluctuation;
                             sample.DateTime = sampleTime;
                             sample.State = chanVal;
                             RecordData.Samples.Add(sample);
@@ -406,13 +394,13 @@ namespace Melvitia.RecordCodecs.RSLogger
         private void DecodeComputedHumiditySamples(RSLoggerLibrary library)
         {
             List<LibChannelConfiguration> lChanConfs = library.RecordChannelsConfiguration;
-            int channels = lChanConfs.FindLastIndex((LibChannelConfiguration x) => x.ChanNumber == CHANNEL_COMP_HUM && x.ChanExists);
-            if (channels >= 0)
+            int channelIndex = lChanConfs.FindLastIndex((LibChannelConfiguration x) => x.ChanNumber == CHANNEL_COMP_HUM && x.ChanExists);
+            if (channelIndex >= 0)
             {
                 int channelID = GetLastChannelId();
                 List<LibAnalogSample> lSamples = library.AnalogSamples;
                 foreach (LibAnalogSample lSample in lSamples)
-                    DecodeAnalogSample(library, lChanConfs[channels], lSample, channelID, channels);
+                    DecodeAnalogSample(library, lChanConfs[channelIndex], lSample, channelID, channelIndex);
             }
         }
 
@@ -486,7 +474,7 @@ namespace Melvitia.RecordCodecs.RSLogger
                     : GetRecordCompQuan(ComputedQuantitiesEnum.DewPointComputedQuantityType);
                 DateTime decodeTime = DateTime.Now;
 
-                #region Abrir e Descodificar
+                #region Open and decode
 
                 if (rawRecordInformation == null || !this.RecordData.RecordInfo.IsValid)
                 {
