@@ -45,7 +45,7 @@ namespace Melvitia.RecordCodecs.Commeter
 
         private static Boolean GetRecordTempUnit(TemperatureUnitEnum temperatureUnit)
         {
-            return (temperatureUnit == TemperatureUnitEnum.Fahrenheit) ? true : false;
+            return temperatureUnit == TemperatureUnitEnum.Fahrenheit;
         }
 
         private static Boolean IsTemperatureChannel(LibDChannelConfiguration lChanConf)
@@ -103,7 +103,7 @@ namespace Melvitia.RecordCodecs.Commeter
                         PhysicalNumber = configuration.ChanNumber,
                         InputNumber = -1,
                         Description = StringHelper.GetTerminatedString(configuration.ChanDescription, 0, configuration.ChanDescriptionLen, 255).TrimEnd(new char[] { '\0' }).TrimEnd(),
-                        IsComputed = ((configuration.ChanType == (int)DeviceChannelTypes.Temperature) || (configuration.ChanType == (int)DeviceChannelTypes.Pressure) || (configuration.ChanType == (int)DeviceChannelTypes.Level)) ? false : true,
+                        IsComputed = !((configuration.ChanType == (int)DeviceChannelTypes.Temperature) || (configuration.ChanType == (int)DeviceChannelTypes.Pressure) || (configuration.ChanType == (int)DeviceChannelTypes.Level)),
                         IsAverage = false,
                         QuantityName = String.Empty,
                         QuantityUnit = (recordTempUnit && IsTemperatureChannel(configuration)) ? "°F" : StringHelper.GetTerminatedString(configuration.ChanUnit, 0, configuration.ChanUnitLen, 255).TrimEnd(new char[] { '\0' }).TrimEnd(),
@@ -206,7 +206,7 @@ namespace Melvitia.RecordCodecs.Commeter
         {
             foreach (LibDAnalogInterrupt analogInterrupt in lib.AnalogInterrupts)
             {
-                InterruptSample analogSample = new InterruptSample
+                InterruptSample interruptSample = new InterruptSample
                 {
                     ChannelId = channelID,
                     Interrupt = true,
@@ -216,7 +216,7 @@ namespace Melvitia.RecordCodecs.Commeter
                     Cause = InterruptCause.FromInt(analogInterrupt.Cause)
                 };
 
-                RecordData.Samples.Add(analogSample);
+                RecordData.Samples.Add(interruptSample);
             }
         }
 
