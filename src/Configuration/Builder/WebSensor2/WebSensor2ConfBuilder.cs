@@ -273,11 +273,11 @@ namespace Melvitia.Configuration.Builder.WebSensor2
 
             model.SerNum = BcdToUInt32(src, CalAddr(CAL_OFFSET_SERNUM), 4);
             model.BattChange = ReadUInt32(src, CalAddr(CAL_OFFSET_BATTCHANGE));
-            model.Value1 = new float[8];
-            model.Adc1 = new float[8];
-            model.Value2 = new float[8];
-            model.Adc2 = new float[8];
-            for (int i = 0; i < 8; i++)
+            model.Value1 = new float[CHANNELS_CNT];
+            model.Adc1 = new float[CHANNELS_CNT];
+            model.Value2 = new float[CHANNELS_CNT];
+            model.Adc2 = new float[CHANNELS_CNT];
+            for (int i = 0; i < CHANNELS_CNT; i++)
             {
                 int o = CalAddr(CAL_OFFSET_CH0 + i * CAL_CH_STRIDE);
                 model.Value1[i] = ReadSingle(src, o + 0);
@@ -286,8 +286,8 @@ namespace Melvitia.Configuration.Builder.WebSensor2
                 model.Adc2[i] = ReadSingle(src, o + 12);
             }
             //Cal KQ
-            model.CalK = new float[8];
-            model.CalQ = new float[8];
+            model.CalK = new float[CHANNELS_CNT];
+            model.CalQ = new float[CHANNELS_CNT];
             for (int i = 0; i < 4; i++)
             {
                 int o = CalAddr(CAL_OFFSET_CAL_KQ + i * CAL_KQ_STRIDE);
@@ -483,7 +483,7 @@ namespace Melvitia.Configuration.Builder.WebSensor2
 
                 WriteBcdFromUInt32(dest, CalAddr(CAL_OFFSET_SERNUM), 4, model.SerNum);
                 WriteUInt32(dest, CalAddr(CAL_OFFSET_BATTCHANGE), model.BattChange);
-                for (int i = 0; i < 8; i++)
+                for (int i = 0; i < CHANNELS_CNT; i++)
                 {
                     int o = CalAddr(CAL_OFFSET_CH0 + i * CAL_CH_STRIDE);
                     WriteSingle(dest, o + 0, GetArrayValue(model.Value1, i));
@@ -530,7 +530,7 @@ namespace Melvitia.Configuration.Builder.WebSensor2
                 GlAddr(GL_OFFSET_CONFID),
                 16,
                 WebSensor2ConfIdBuilder.CreateConfId(_whoEncoded),
-                allowMisingNullTerminatorForMaxLenValue: true);
+                allowMissingNullTerminatorForMaxLenValue: true);
 
             Set(dest, LanAddr(LAN_OFFSET_DNSPRIORITY), model.DNSPriority);
             Set(dest, LanAddr(LAN_OFFSET_IPV4MODE), model.IPv4Mode);
@@ -628,7 +628,7 @@ namespace Melvitia.Configuration.Builder.WebSensor2
 
             foreach (var off in WebS2ConfMemHelper.GetPageSwAddresses(WebS2ConfSection.WEBS2_VALUES))
             {
-                UpdateCrc(dest, off, 256);
+                UpdateCrc(dest, off, WebS2ConfMemHelper.PAGE_LEN);
             }
 
             int FctAddr(int secAddr) => WebS2ConfMemHelper.GetSwAddr(WebS2ConfSection.WEBS2_AB, secAddr);
@@ -747,7 +747,7 @@ namespace Melvitia.Configuration.Builder.WebSensor2
             Buffer.BlockCopy(src, 0, seg.Array, start, copyCount);
         }
         static void WriteNullTerminatedUtf8(ArraySegment<byte> seg, int index, int maxLen, string value,
-            bool allowMisingNullTerminatorForMaxLenValue = false)
+            bool allowMissingNullTerminatorForMaxLenValue = false)
         {
             int start = seg.Offset + index;
 
@@ -762,7 +762,7 @@ namespace Melvitia.Configuration.Builder.WebSensor2
             }
 
             var bytes = Encoding.UTF8.GetBytes(value);
-            if (allowMisingNullTerminatorForMaxLenValue && bytes.Length >= maxLen)
+            if (allowMissingNullTerminatorForMaxLenValue && bytes.Length >= maxLen)
             {
                 Buffer.BlockCopy(bytes, 0, seg.Array, start, maxLen);
                 return;

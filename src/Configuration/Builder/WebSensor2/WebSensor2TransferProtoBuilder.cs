@@ -84,7 +84,7 @@ namespace Melvitia.Configuration.Builder.WebSensor2
             ValidateChTypes(chTypes);
             byte[] retVal = new byte[CH_TYPES_BYTES_LEN];
             int idx = 0;
-            for (int i = 0; i < 8; i++)
+            for (int i = 0; i < WebSensor2ConfBuilder.CHANNELS_CNT; i++)
             {
                 retVal[idx++] = chTypes[i][0];
                 retVal[idx++] = chTypes[i][1];
@@ -101,9 +101,9 @@ namespace Melvitia.Configuration.Builder.WebSensor2
         public static byte[][] ParseChTypesBytes(byte[] chTypesBytes)
         {
             ValidateChTypesBytes(chTypesBytes);
-            byte[][] retVal = new byte[8][];
+            byte[][] retVal = new byte[WebSensor2ConfBuilder.CHANNELS_CNT][];
             int idx = 0;
-            for (int i = 0; i < 8; i++)
+            for (int i = 0; i < WebSensor2ConfBuilder.CHANNELS_CNT; i++)
             {
                 byte[] chType = new byte[2];
                 chType[0] = chTypesBytes[idx++];
@@ -150,10 +150,10 @@ namespace Melvitia.Configuration.Builder.WebSensor2
         {
             if (chTypes == null)
                 throw new ArgumentNullException("chTypes");
-            if (chTypes.Length != 8)
+            if (chTypes.Length != WebSensor2ConfBuilder.CHANNELS_CNT)
                 throw new ArgumentException("chTypes must have exactly 8 elements.", "chTypes");
 
-            for (int i = 0; i < 8; i++)
+            for (int i = 0; i < WebSensor2ConfBuilder.CHANNELS_CNT; i++)
             {
                 if (chTypes[i] == null)
                     throw new ArgumentException(string.Format("chTypes[{0}] is null.", i), "chTypes");
