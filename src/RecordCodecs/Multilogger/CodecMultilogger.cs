@@ -388,7 +388,7 @@ namespace Melvitia.RecordCodecs.Multilogger
             ushort alarms1 = (ushort)(rawData[rawDataIndex + POS_HEAD_ALARM1] + 256 * rawData[rawDataIndex + POS_HEAD_ALARM1 + 1]);
             ushort alarms2 = (ushort)(rawData[rawDataIndex + POS_HEAD_ALARM2] + 256 * rawData[rawDataIndex + POS_HEAD_ALARM2 + 1]);
             ushort status = (ushort)(rawData[rawDataIndex + POS_HEAD_STATUS_WORD] + 256 * rawData[rawDataIndex + POS_HEAD_STATUS_WORD + 1]);
-            bool recTerminated = (rawData[rawDataIndex + POS_HEAD_INTERVAL] & 1) == 0;
+            bool recTerminated = (rawData[rawDataIndex + POS_EHEAD_PAGE_TYPE] & 1) == 0;
             intervalSeconds = lastConfig.RecordInterval.ToSeconds();
             analogAverage = lastConfig.RecordType == RecordTypeEnum.RTMANUAL && lastConfig.RecordMode == RecordModeEnum.RecordModeAverage;
             fixedRecord = lastConfig.RecordType == RecordTypeEnum.RTMANUAL;
@@ -618,8 +618,8 @@ namespace Melvitia.RecordCodecs.Multilogger
                 return;
             }
 
-            bool stopKey = action == AlarmAction.RecOffFromDevice || action == AlarmAction.RecOffFromComputer;
-            if (stopKey)
+            bool stopRecord = action == AlarmAction.RecOffFromDevice || action == AlarmAction.RecOffFromComputer;
+            if (stopRecord)
             {
                 lastRecordTerminated = true;
                 int idx = lastAddedAnalogChannelsIndex;
@@ -637,7 +637,7 @@ namespace Melvitia.RecordCodecs.Multilogger
             ushort alarms1 = (ushort)(rawData[rawDataIndex + POS_BINARY_ALARM1] + 256 * rawData[rawDataIndex + POS_BINARY_ALARM1 + 1]);
             ushort alarms2 = (ushort)(rawData[rawDataIndex + POS_BINARY_ALARM2] + 256 * rawData[rawDataIndex + POS_BINARY_ALARM2 + 1]);
             ushort status = (ushort)(rawData[rawDataIndex + POS_DATA_STATUS_WORD] + 256 * rawData[rawDataIndex + POS_DATA_STATUS_WORD + 1]);
-            DecodeAlarmSample(!stopKey, dateTime, action, lastAlarms1, alarms1, lastAlarms2, alarms2, lastStatusWord, status);
+            DecodeAlarmSample(!stopRecord, dateTime, action, lastAlarms1, alarms1, lastAlarms2, alarms2, lastStatusWord, status);
             DecodeBinarySamples(true, false, dateTime, lastAlarms1, alarms1, lastAlarms2, alarms2, lastStatusWord, status);
             FixLastAnalogSamplesAlarms(dateTime, alarms1, alarms2);
             lastAlarms1 = alarms1;
