@@ -187,16 +187,39 @@ namespace Melvitia.RecordCodecs.Tests
             int o = SimpleHead(d, 0, 0, T0, 0x0004 | 0x0400, 0b11);
             o = Record(d, o, 0xFFD0, T0.AddSeconds(30), 0x0008);
             o = Record(d, o, 0xFFD0, T0.AddSeconds(40), 0x0008 | 0x0001);
+            o = Record(d, o, 0xFFD0, T0.AddSeconds(50), 0x0008 | 0x0400);
             End(d, o);
 
             CodecMultilogger codec = new CodecMultilogger(d, Config(), null, null, false);
             Assert.True(codec.Decode(), codec.ErrorReportsToString());
 
             List<AlarmSampleMultilogger> alarms = codec.RecordData.Samples.OfType<AlarmSampleMultilogger>().ToList();
-            Assert.Equal(2, alarms.Count);
+            Assert.Equal(3, alarms.Count);
             Assert.True(alarms[0].ExternalPowerLost && alarms[0].RtcError && !alarms[0].MeasurementError);
             Assert.True(alarms[1].MeasurementError && !alarms[1].ExternalPowerLost);
             Assert.False(alarms[0].EqualsSystemStates(alarms[1]));
+            Assert.False(alarms[1].EqualsSystemStates(alarms[2]));
+        }
+
+        [Fact]
+        public void BinaryChannelsKeepTheirOwnSampleTimes()
+        {
+            byte[] config = Config();
+            Channel(config, 3, 1, 3, 0, "", "Window");
+            Input(config, 3, 3, true, "Contact B");
+            byte[] d = new byte[PAGE];
+            int o = SimpleHead(d, 0, 0, T0, 0, 0b11);
+            o = Record(d, o, 0xFFD0, T0.AddSeconds(60), 0x0001);
+            o = Record(d, o, 0xFFD0, T0.AddSeconds(60), 0x0002);
+            End(d, o);
+
+            CodecMultilogger codec = new CodecMultilogger(d, config, null, null, false);
+            Assert.True(codec.Decode(), codec.ErrorReportsToString());
+
+            BinaryChannel door = codec.RecordData.Channels.OfType<BinaryChannel>().First();
+            BinaryChannel window = codec.RecordData.Channels.OfType<BinaryChannel>().Last();
+            Assert.Equal(new[] { T0, T0.AddSeconds(60), T0.AddSeconds(60.1) }, Of<BinarySample>(codec.RecordData, door.Id).Select(s => s.DateTime));
+            Assert.Equal(new[] { T0, T0.AddSeconds(60) }, Of<BinarySample>(codec.RecordData, window.Id).Select(s => s.DateTime));
         }
 
         [Fact]

@@ -235,6 +235,11 @@ namespace Melvitia.RecordCodecs.Tests
             codec.Decode();
             Assert.Equal(ErrorCodes.REPORT_ERROR_INVALID_DEVICE_INFO, codec.ErrorReports.Single().ErrorCode);
 
+            codec = new CodecRSLogger(Record(), Config(), 7, null, false);
+            Assert.True(codec.Decode());
+            Assert.Empty(codec.ErrorReports);
+            Assert.Null(codec.RecordData.DeviceInfo);
+
             byte[] unknown = Record();
             unknown[14] = 0x09;
             byte[] truncated = Record().Take(20).ToArray();

@@ -149,6 +149,24 @@ namespace Melvitia.RecordCodecs.Tests
         }
 
         [Fact]
+        public void BinaryChannelsKeepTheirOwnSampleTimes()
+        {
+            byte[] config = Config();
+            Channel(config, 3, 1, ChannelTypeEnum.BinaryInput2State, "", "Window");
+            byte[] d = Record();
+            Array.Clear(d, 52, 12);
+            TestBytes.U16(d, 52, 0x0002);
+            TestBytes.U16(d, 54, 0xFFD4);
+            TestBytes.Time(d, 56, T0.AddSeconds(60));
+
+            RecordData data = Decoded(d, config).RecordData;
+
+            List<BinaryChannel> binary = data.Channels.OfType<BinaryChannel>().ToList();
+            Assert.Equal(new[] { T0, T0.AddSeconds(60), T0.AddSeconds(60.1) }, data.Samples.Where(s => s.ChannelId == binary[0].Id).Select(s => s.DateTime));
+            Assert.Equal(new[] { T0, T0.AddSeconds(60) }, data.Samples.Where(s => s.ChannelId == binary[1].Id).Select(s => s.DateTime));
+        }
+
+        [Fact]
         public void ComputedQuantitiesUseMeasuredPressureAndDegreesCelsius()
         {
             RecordData data = Decoded(Record(pressure: true, t1: 77f, t2: 68f), Config(pressure: true, fahrenheit: true)).RecordData;

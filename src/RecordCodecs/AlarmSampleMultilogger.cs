@@ -75,7 +75,8 @@ namespace Melvitia.RecordCodecs
                     this.MemoryLimitReached == si.MemoryLimitReached &&
                     this.AlarmOutputActive == si.AlarmOutputActive &&
                     this.AudioAlarmActive == si.AudioAlarmActive &&
-                    this.EnableSignalActive == si.EnableSignalActive;
+                    this.EnableSignalActive == si.EnableSignalActive &&
+                    this.RtcError == si.RtcError;
             }
             return false;
         }

@@ -145,7 +145,8 @@ namespace Melvitia.RecordCodecs.Multilogger
             lastConfig = new ConfigurationMultiLogger();
             ConfigurationBuilderMultilogger cb = new ConfigurationBuilderMultilogger(null);
             ConfigurationBuilderMultiloggerError cbErr;
-            cb.DecodeForRecord(rawConfig, lastConfig, out cbErr);
+            if (!cb.DecodeForRecord(rawConfig, lastConfig, out cbErr))
+                ErrorReports.Add(new ErrorReport(rawDataIndex, ErrorCodes.CODEC_CONFIG_BADLENGTH));
         }
 
         private int GetLastDeviceId()
@@ -494,13 +495,14 @@ namespace Melvitia.RecordCodecs.Multilogger
                 bool newState = (newStatusWord & statusFlag) != 0;
                 if (onChangeOnly && (oldAlarm1 == newAlarm1 && oldAlarm2 == newAlarm2 && oldState == newState))
                     continue;
-                if (!FixDateTimeForNewSample(ch.Number, ref dateTime))
+                DateTime sampleTime = dateTime;
+                if (!FixDateTimeForNewSample(ch.Number, ref sampleTime))
                     continue;
 
                 BinarySample sample = new BinarySample(true, false);
                 sample.ChannelId = channel.Id;
                 sample.Interrupt = interrupt;
-                sample.DateTime = dateTime;
+                sample.DateTime = sampleTime;
                 sample.Alarm1State = newAlarm1;
                 sample.Alarm2State = newAlarm2;
                 sample.State = newState;

@@ -118,7 +118,8 @@ namespace Melvitia.RecordCodecs.RSLogger
 
             bool ret = InternalDecode();
 
-            SetUpDeviceInfo();
+            if (decodeDeviceInfoRequested)
+                SetUpDeviceInfo();
             
             return ret;
         }

@@ -210,7 +210,8 @@ namespace Melvitia.RecordCodecs.ULogger
             lastConfig = new ConfigurationULogger();
             ConfigurationBuilderError error;
             var builder = new ConfigurationBuilderULogger(null, ConfigurationBuilderULogger.ConfId_WhoEncodedEnum.Unknown);
-            builder.Decode(rawConfig, 0, lastConfig, this.firmware, out error);
+            if (!builder.Decode(rawConfig, 0, lastConfig, this.firmware, out error))
+                ErrorReports.Add(new ErrorReport(rawDataIndex, ErrorCodes.DecodingConfigIsNotULogger));
         }
 
         private Int32 GetLastDeviceId()
@@ -797,12 +798,13 @@ namespace Melvitia.RecordCodecs.ULogger
                             oldState != newState
                             : true;
 
-                        if (add && FixDateTimeForNewSample(configChannel.Number, ref dateTime))
+                        var sampleTime = dateTime;
+                        if (add && FixDateTimeForNewSample(configChannel.Number, ref sampleTime))
                         {
                             var sample = new BinarySample(true, false);
                             sample.ChannelId = channel.Id;
                             sample.Interrupt = interrupt;
-                            sample.DateTime = dateTime;
+                            sample.DateTime = sampleTime;
                             sample.Alarm1State = newAlarm1;
                             sample.Alarm2State = newAlarm2;
                             sample.State = newState;
